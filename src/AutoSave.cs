@@ -1,0 +1,63 @@
+using UnityEngine;
+using System.IO;
+
+using SimpleJSON;
+
+public class AutoSave : Singleton<AutoSave>
+{
+	static AutoSave autoSave;
+
+	LightTime lightTime;
+
+
+	/// <summary>
+	/// Writes game time in minutes since midnight, e.g. 7:30 gives 450, plus each brain's GetVP, to
+	/// autosave.dat.
+	/// </summary>
+	public void Save()
+	{
+		lightTime = GameObject.Find("LightTime").GetComponent<LightTime>();
+		Debug.LogError("DataPath: " + Application.persistentDataPath);
+
+		JSONClass jClass = new JSONClass();
+
+		jClass.Add("gametime", (lightTime.simpleTimer.Hour * 60 + lightTime.simpleTimer.Mins) + string.Empty);
+		jClass.Add("actionEnded", "true");
+		jClass.Add("self", "");
+
+		JSONArray jArray = new JSONArray();
+
+		GartelixObject[] gartelixObjects = FindObjectsOfType(typeof(GartelixObject)) as GartelixObject[];
+		
+		foreach (GartelixObject ai_obj in gartelixObjects)
+		{
+			// Exact type checks, so subclasses of these three types are still saved.
+			if (typeof(GartelixDoor) == ai_obj.GetType()) continue;
+			if (typeof(GartelixFurniture) == ai_obj.GetType()) continue;
+			if (typeof(GartelixTool) == ai_obj.GetType()) continue;
+			jArray.Add(ai_obj.GetVP());
+		}
+		jClass.Add("vp", jArray.ToString());
+
+		string data = jClass.ToString();
+
+		File.WriteAllText(Application.persistentDataPath + "/autosave.dat", data);
+	}
+	/// <summary>
+	/// Returns null when no save file exists; callers must check before parsing.
+	/// </summary>
+	public string Load()
+	{
+		if (File.Exists(Application.persistentDataPath + "/autosave.dat"))
+		{
+			string data = File.ReadAllText(Application.persistentDataPath + "/autosave.dat");
+			
+			return data;
+		}
+		return null;
+	}
+	public void Remove()
+	{
+		File.Delete(Application.persistentDataPath + "/autosave.dat");
+	}
+}
