@@ -12,7 +12,8 @@ public class AutoSave : Singleton<AutoSave>
 
 	/// <summary>
 	/// Writes game time in minutes since midnight, e.g. 7:30 gives 450, plus each brain's GetVP, to
-	/// autosave.dat.
+	/// autosave.dat, and the characters' positions with "saveExist" to PlayerPrefs, from which
+	/// Player._Init and GartelixNPC.Awake resume them.
 	/// </summary>
 	public void Save()
 	{
@@ -36,12 +37,20 @@ public class AutoSave : Singleton<AutoSave>
 			if (typeof(GartelixFurniture) == ai_obj.GetType()) continue;
 			if (typeof(GartelixTool) == ai_obj.GetType()) continue;
 			jArray.Add(ai_obj.GetVP());
+			if (ai_obj is GartelixNPC || ai_obj is Player)
+			{
+				PlayerPrefs.SetFloat(ai_obj.name + "initx", ai_obj.transform.localPosition.x);
+				PlayerPrefs.SetFloat(ai_obj.name + "inity", ai_obj.transform.localPosition.y);
+				PlayerPrefs.SetFloat(ai_obj.name + "initz", ai_obj.transform.localPosition.z);
+			}
 		}
 		jClass.Add("vp", jArray.ToString());
 
 		string data = jClass.ToString();
 
 		File.WriteAllText(Application.persistentDataPath + "/autosave.dat", data);
+		PlayerPrefs.SetInt("saveExist", 1);
+		PlayerPrefs.Save();
 	}
 	/// <summary>
 	/// Returns null when no save file exists; callers must check before parsing.
@@ -59,5 +68,7 @@ public class AutoSave : Singleton<AutoSave>
 	public void Remove()
 	{
 		File.Delete(Application.persistentDataPath + "/autosave.dat");
+		PlayerPrefs.DeleteKey("saveExist");
+		PlayerPrefs.Save();
 	}
 }

@@ -33,7 +33,7 @@ public class GameEndPopup : Popup
         Destroy(gameManager.bdFramework.gameObject);
         Destroy(gameManager.gameObject);
         Time.timeScale = 1;
-        SceneManager.LoadScene("GameScene");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("GameScene");
     }
 
     public void btnExit()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gartelix;
 
 /// <summary>
 /// Cart that pays characters for delivered corn and shows its fill level through the dummybox

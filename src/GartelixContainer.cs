@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gartelix;
 
 /// <summary>
 /// Carryable box whose open or closed model is swapped, and which reports a tool and a corn level

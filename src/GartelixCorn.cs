@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gartelix;
 
 /// <summary>
 /// Corn plant seen by characters; it reports only type, name, position and carryable.

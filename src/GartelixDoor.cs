@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gartelix;
 
 public class GartelixDoor : GartelixObject {
 	

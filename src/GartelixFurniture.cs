@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gartelix;
 
 /// <summary>
 /// Furniture reports only type, name and carryable; isUsed and type are not part of its view.

@@ -328,7 +328,7 @@ public class GartelixNPC : GartelixObject {
 				{
 					receiveAction( "pick-corn Box4" );
 				}
-				if( object_name == string.Empty )
+				if( object_name == "Daniel" )
 				{
 					receiveAction( "pick-corn Box5" );
 				}
@@ -783,6 +783,7 @@ public class GartelixNPC : GartelixObject {
 			{
 				m_State = STATE.MOVE;
 			}
+			m_MovePoint = MOVEPOINT.FARM;
 			break;
 		}
 	}

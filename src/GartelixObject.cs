@@ -65,7 +65,8 @@ public abstract class GartelixObject : MonoBehaviour
 		SCHOOL,
 		FARM,
 		CENTER,
-		TRAING
+		TRAING,
+		NOAREA
 	}
 	
 	public enum FARM
@@ -262,7 +263,7 @@ public abstract class GartelixObject : MonoBehaviour
         {
             // A closed container hides its tool from sight, so the tool is added explicitly; the
             // string Contains check avoids listing the same VP twice.
-            if (typeof(GartelixContainer) == aiObject.GetType() && ((GartelixContainer)aiObject).currentState == GartelixContainer.STATE.CLOSE && ((GartelixContainer)aiObject).myTool != null && !array.ToString().Contains(((GartelixContainer)aiObject).myTool.GetVP().ToString()))
+            if (typeof(GartelixContainer) == aiObject.GetType() && ((GartelixContainer)aiObject).currentState == GartelixContainer.ContainerState.CLOSE && ((GartelixContainer)aiObject).myTool != null && !array.ToString().Contains(((GartelixContainer)aiObject).myTool.GetVP().ToString()))
             {
                 array.Add(((GartelixContainer)aiObject).myTool.GetVP());
             }

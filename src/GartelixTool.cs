@@ -55,7 +55,7 @@ public class GartelixTool : GartelixObject {
 		string position = transform.position.x + "," + transform.position.y + "," + transform.position.z;
 		string pIn = string.Empty;
 		// containedBy is reported only while the box is closed; an open box leaves it empty.
-		if(inBoxObject != null && inBoxObject.currentState == GartelixContainer.STATE.CLOSE) {
+		if(inBoxObject != null && inBoxObject.currentState == GartelixContainer.ContainerState.CLOSE) {
 		    pIn = inBoxObject.object_name;   
 	    }
 		JSONNode vp = new JSONClass();

@@ -1597,7 +1597,7 @@ public class Player : GartelixObject
 			{
 				if (GameDelay(0.1f))
 				{
-					if (NpcType == NPCTYPE.VENDOR)
+					if (NpcType == NPCTYPE.MERCHANT)
 					{
 						gameSceneUI.npcPopup.Show("Talk", "buy", "Cancel");
 						

@@ -105,6 +105,8 @@ public class SceneClass : DefineClass {
 	
 	public void AlterPopup(string message, int buttonCount, Action<string> ok_callback = null, Action<string> cancel_callback = null) {
 		if(Singleton<SceneManager>.Instance.currentSceneName == string.Empty) return;
+		// The scene's own AlterPopup lives under the scene object, and is inactive while closed.
+		GetComponentInChildren<AlterPopup>(true).Show(message, buttonCount, ok_callback, cancel_callback);
 	}
 
 	

@@ -1,0 +1,6 @@
+/// <summary>
+/// Opens while the camera is zoomed in on the player.
+/// </summary>
+public class PlayerPopup : Popup
+{
+}
