@@ -56,9 +56,12 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
+	public enum LightType { Spot, Directional, Point }
+
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
+		public LightType type = LightType.Point;
 	}
 
 	public class ParticleSystem : Component
@@ -183,7 +186,7 @@ namespace UnityEngine
 				byte[] b = File.ReadAllBytes(path);
 				string s = System.Text.Encoding.ASCII.GetString(b);
 				int f = s.IndexOf("fmt "), d = f < 0 ? -1 : s.IndexOf("data", f);
-				if (d > 0 && d + 8 <= b.Length && BitConverter.ToInt32(b, f + 16) > 0) length = BitConverter.ToInt32(b, d + 4) / (float)BitConverter.ToInt32(b, f + 16);
+				if (d > 0 && d + 8 <= b.Length && f + 20 <= b.Length && BitConverter.ToInt32(b, f + 16) > 0) length = BitConverter.ToInt32(b, d + 4) / (float)BitConverter.ToInt32(b, f + 16);
 			}
 			return new AudioClip(Path.GetFileNameWithoutExtension(path), length);
 		}
