@@ -189,6 +189,7 @@ public class SceneClass : DefineClass {
 		}
 		// Snaps to exactly 0 because the last step usually overshoots.
 		fadeAlpha = 0f;
+		panelFade.alpha = fadeAlpha;
 		panelFade.gameObject.SetActive(false);
 		yield return new WaitForEndOfFrame();
 		isFade = false;
@@ -212,6 +213,7 @@ public class SceneClass : DefineClass {
 			fadeAlpha += Mathf.Clamp01(Time.deltaTime / fadeOutTime);
 		}
 		fadeAlpha = 1f;
+		panelFade.alpha = fadeAlpha;
 		yield return new WaitForEndOfFrame();
 		isFade = false;
 	}

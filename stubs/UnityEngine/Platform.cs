@@ -87,9 +87,8 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier { get { return "stand-in-device-0001"; } }
-		public static string operatingSystem { get { return "Android OS (engine stand-in)"; } }
-		public static string deviceModel { get { return "engine stand-in"; } }
+		public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
+		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 
 	public class AndroidCall
