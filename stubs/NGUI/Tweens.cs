@@ -9,7 +9,6 @@ public abstract class UITweener : MonoBehaviour
     float factor;
     bool forward = true;
 
-    public float tweenFactor { get { return factor; } }
 
     public void PlayForward() { Play(true); }
     public void PlayReverse() { Play(false); }

@@ -18,8 +18,7 @@ namespace UnityEngine
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static int frame;
 		internal static bool inFrame, inEndOfFrame;
-		internal static double timeD, unscaledD;
-		internal static string activeScene = "";
+		internal static double timeD;
 		static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
 		static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
@@ -31,10 +30,9 @@ namespace UnityEngine
 		// Start, Update (and the agents' and audio's ticks), coroutines and Invoke, LateUpdate, triggers, end of frame, Destroy, scene load.
 		public static void Frame()
 		{
-			Time.frameCount = ++frame;
+			++frame;
 			inFrame = true;
 			timeD += FrameStep * Time.timeScale;
-			unscaledD += FrameStep;
 			Input.NextFrame();
 			Component[] snap = all.ToArray();
 			foreach (Component c in snap)
@@ -75,8 +73,8 @@ namespace UnityEngine
 			objects.Clear(); all.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); loads.Clear();
 			scenes.Clear(); resources.Clear(); Log.Clear(); AndroidJavaObject.Calls.Clear();
 			Input.Clear(); PlayerPrefs.Clear(); Physics.Clear(); Event.current = null;
-			Time.timeScale = 1; Time.frameCount = frame = 0; timeD = unscaledD = 0;
-			QuitRequested = false; activeScene = "";
+			Time.timeScale = 1; frame = 0; timeD = 0;
+			QuitRequested = false;
 			Random.InitState(12345);
 		}
 
@@ -206,7 +204,6 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in objects.ToArray())
 				if (!g.destroyed && g.tr.parent == null && !g.template && Array.TrueForAll(g.GetComponentsInChildren<Transform>(true), t => !t.go.keep)) DestroyNow(g);
-			activeScene = op.scene;
 			op.isDone = true;
 			op.progress = 1f;
 			scenes[op.scene]();
@@ -348,11 +345,9 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float timeScale = 1f;
-		public static int frameCount;
 		public static float deltaTime { get { return Engine.FrameStep * timeScale; } }
 		public static float unscaledDeltaTime { get { return Engine.FrameStep; } }
 		public static float time { get { return (float)Engine.timeD; } }
-		public static float unscaledTime { get { return (float)Engine.unscaledD; } }
 	}
 
 	public static class Debug
@@ -386,12 +381,9 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene { public string name { get; internal set; } }
-
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) { Engine.Load(sceneName, false); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.Load(sceneName, true); }
-		public static Scene GetActiveScene() { return new Scene { name = Engine.activeScene }; }
 	}
 }

@@ -33,10 +33,8 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button == 0 && (cur.mouseDown || cur.mouseHeld); }
 		public static bool GetKeyDown(KeyCode key) { return cur.keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return cur.keysUp.Contains(key); }
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static int touchCount { get { return cur.touches.Length; } }
 		public static Touch[] touches { get { return (Touch[])cur.touches.Clone(); } }
-		public static Touch GetTouch(int index) { return cur.touches[index]; }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

@@ -76,19 +76,6 @@ namespace UnityEngine
 		// Unity's order: z, then x, then y.
 		public static Quaternion Euler(float ex, float ey, float ez) { return AngleAxis(ey, Vector3.up) * AngleAxis(ex, Vector3.right) * AngleAxis(ez, Vector3.forward); }
 		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float m12 = 2 * (y * z - w * x), m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y), m10 = 2 * (x * y + w * z);
-				float m11 = 1 - 2 * (x * x + z * z), m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
-				double ax = Math.Asin(Math.Max(-1, Math.Min(1, -m12)));
-				bool free = Math.Cos(ax) > 1e-4;
-				return new Vector3(Deg(ax), Deg(free ? Math.Atan2(m02, m22) : Math.Atan2(-m20, m00)), Deg(free ? Math.Atan2(m10, m11) : 0));
-			}
-			set { this = Euler(value); }
-		}
-		static float Deg(double r) { float d = (float)(r * 180 / Math.PI) % 360f; if (d < 0) d += 360f; return d >= 359.9999f ? 0 : d; }
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
 		{

@@ -32,7 +32,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		Material shared = new Material(Shader.Find("Standard"));
 		[NonSerialized] bool instanced;
-		public Material sharedMaterial { get { return shared; } set { shared = value; instanced = false; } }
 		public Material material
 		{
 			get { if (!instanced && shared != null) { shared = new Material(shared); instanced = true; } return shared; }
@@ -56,12 +55,10 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
-	public enum LightType { Spot, Directional, Point }
 
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public LightType type = LightType.Point;
 	}
 
 	public class ParticleSystem : Component
@@ -76,26 +73,22 @@ namespace UnityEngine
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
-		public bool updateRotation = true, isStopped;
 		[NonSerialized] Vector3 dest;
 		[NonSerialized] bool path;
 		public Vector3 destination { get { return path ? dest : transform.position; } set { SetDestination(value); } }
-		public bool hasPath { get { return path; } }
-		public float remainingDistance { get { return path ? Vector3.Distance(transform.position, dest) : 0f; } }
 		public bool SetDestination(Vector3 target)
 		{
 			if (!isActiveAndEnabled) return false;
 			dest = target; path = true;
 			return true;
 		}
-		public void ResetPath() { path = false; }
 		internal override void EngineEnable(bool on) { if (!on) path = false; }
 		internal override void Tick()
 		{
-			if (!path || isStopped) return;
+			if (!path) return;
 			Vector3 pos = transform.position, d = dest - pos;
 			float step = speed * Time.deltaTime;
-			if (updateRotation && d.x * d.x + d.z * d.z > 1e-8f) transform.rotation = Quaternion.LookRotation(new Vector3(d.x, 0, d.z));
+			if (d.x * d.x + d.z * d.z > 1e-8f) transform.rotation = Quaternion.LookRotation(new Vector3(d.x, 0, d.z));
 			if (d.magnitude <= step) { transform.position = dest; path = false; }
 			else transform.position = pos + d.normalized * step;
 		}
@@ -118,8 +111,6 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { Set(ref ints, name, value); }
 		public void SetBool(string name, bool value) { Set(ref bools, name, value); }
 		public float GetFloat(string name) { return Get(floats, name); }
-		public int GetInteger(string name) { return Get(ints, name); }
-		public bool GetBool(string name) { return Get(bools, name); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public static int StringToHash(string name)
 		{

@@ -13,7 +13,6 @@ namespace UnityEngine
 		[NonSerialized] string objName = "";
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other); }
@@ -29,7 +28,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (Alive(obj)) Engine.QueueDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (Alive(obj)) Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject g = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -87,7 +85,6 @@ namespace UnityEngine
 			self = value;
 			if (was != activeInHierarchy) { if (value) Engine.Activate(this); else Engine.Deactivate(this); }
 		}
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -135,7 +132,6 @@ namespace UnityEngine
 		public Transform transform { get { return go == null ? null : go.tr; } }
 		public override string name { get { return go == null ? base.name : go.name; } set { if (go == null) base.name = value; else go.name = value; } }
 		public string tag { get { return go == null ? "Untagged" : go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return tag == t; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
@@ -165,7 +161,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -180,8 +175,6 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Engine.coroutines) if (c.owner == this && c.root == routine) c.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
 
 		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
@@ -196,8 +189,6 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { foreach (Engine.Invocation i in Engine.invokes) if (i.owner == this) i.done = true; }
 		public void CancelInvoke(string methodName) { foreach (Engine.Invocation i in Engine.invokes) if (i.owner == this && i.method == methodName) i.done = true; }
-		public bool IsInvoking() { return Engine.invokes.Exists(i => i.owner == this && !i.done); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.owner == this && !i.done && i.method == methodName); }
 	}
 
 	public class YieldInstruction { }
@@ -211,7 +202,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator root;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal int frame = -1, eofFrame = -1;
@@ -219,7 +209,7 @@ namespace UnityEngine
 		Coroutine waitCo;
 		AsyncOperation waitOp;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
 		internal bool Ready
 		{

@@ -134,10 +134,6 @@ namespace UnityEngine
 		public bool orthographic;
 		public int cullingMask = -1;
 
-		public static Camera main
-		{
-			get { foreach (Camera c in allCameras) if (c.tag == "MainCamera") return c; return null; }
-		}
 		public static Camera[] allCameras
 		{
 			get { return Engine.FindComponents(typeof(Camera)).ConvertAll(c => (Camera)c).FindAll(c => c.enabled).ToArray(); }
