@@ -19,7 +19,7 @@ namespace UnityEngine
 		internal static int frame;
 		internal static bool inFrame, inEndOfFrame;
 		internal static double timeD;
-		static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
+		static readonly List<Object> doomed = new List<Object>();
 		static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -51,8 +51,8 @@ namespace UnityEngine
 			Physics.UpdateTriggers();
 			inEndOfFrame = true;
 			foreach (Coroutine co in coroutines.ToArray()) if (Alive(co) && co.eofFrame >= 0 && co.eofFrame <= frame) co.Step();
-			foreach (KeyValuePair<Object, double> d in doomed.ToArray()) if (d.Value <= timeD + 1e-6) DestroyNow(d.Key);
-			doomed.RemoveAll(d => d.Key.destroyed);
+			foreach (Object d in doomed.ToArray()) DestroyNow(d);
+			doomed.Clear();
 			foreach (AsyncOperation op in loads.ToArray()) if (op.allowSceneActivation) { loads.Remove(op); ApplyLoad(op); }
 			coroutines.RemoveAll(co => co.done);
 			invokes.RemoveAll(i => i.done);
@@ -128,9 +128,9 @@ namespace UnityEngine
 			if (b != null && b.enabled && !c.destroyed && c.go.activeInHierarchy) EnableChanged(b, true);
 		}
 
-		internal static void EnableChanged(Behaviour b, bool on) { b.EngineEnable(on); Send(b, on ? "OnEnable" : "OnDisable"); }
+		internal static void EnableChanged(Behaviour b, bool on) { b.EngineEnable(on); }
 
-		// Awake (or OnEnable) depth-first in creation order; stops where a script deactivates its object.
+		// Awake depth-first in creation order; stops where a script deactivates its object.
 		internal static void Activate(GameObject g)
 		{
 			foreach (Component c in g.components.ToArray())
@@ -155,7 +155,7 @@ namespace UnityEngine
 			if (c is Behaviour && ((Behaviour)c).enabled) EnableChanged((Behaviour)c, false);
 		}
 
-		internal static void QueueDestroy(Object o, float t) { doomed.Add(new KeyValuePair<Object, double>(o, timeD + t)); }
+		internal static void QueueDestroy(Object o) { doomed.Add(o); }
 
 		internal static void DestroyNow(Object o)
 		{
@@ -165,14 +165,12 @@ namespace UnityEngine
 			if (g != null)
 			{
 				if (g.activeInHierarchy) Deactivate(g);
-				foreach (Component x in g.GetComponentsInChildren<Component>(true)) if (x.awoken) Send(x, "OnDestroy");
 				Kill(g);
 			}
 			else if (c is Transform) return;
 			else if (c != null)
 			{
 				if (c.go.activeInHierarchy) Disable(c);
-				if (c.awoken) Send(c, "OnDestroy");
 				c.go.components.Remove(c);
 			}
 			o.destroyed = true;
@@ -189,7 +187,7 @@ namespace UnityEngine
 		}
 
 		// ---- scenes ----
-		internal static AsyncOperation Load(string name, bool async)
+		internal static AsyncOperation Load(string name)
 		{
 			if (!scenes.ContainsKey(name))
 			{
@@ -347,7 +345,6 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float deltaTime { get { return Engine.FrameStep * timeScale; } }
 		public static float unscaledDeltaTime { get { return Engine.FrameStep; } }
-		public static float time { get { return (float)Engine.timeD; } }
 	}
 
 	public static class Debug
@@ -383,7 +380,7 @@ namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
-		public static void LoadScene(string sceneName) { Engine.Load(sceneName, false); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.Load(sceneName, true); }
+		public static void LoadScene(string sceneName) { Engine.Load(sceneName); }
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.Load(sceneName); }
 	}
 }
