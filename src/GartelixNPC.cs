@@ -707,7 +707,7 @@ public class GartelixNPC : GartelixObject {
 			isOut = true;
 			OutSideMove(m_Area);
 		}
-		else if( m_Area != AREA.NOAREA && m_Area != AREA.FARM && m_Area != AREA.HOME )
+		else if( m_Area != AREA.TOWN && m_Area != AREA.FARM && m_Area != AREA.HOME )
 		{
 			isOut = true;
 			if( m_Area == AREA.CENTER )
@@ -1294,7 +1294,7 @@ public class GartelixNPC : GartelixObject {
 			// The first test is already covered by the second. Paying applies outside the farm,
 			// and only when the NPC stands in a building trigger, because InsideMove ignores any
 			// other name.
-			if( m_Area == AREA.NOAREA || m_Area != AREA.FARM )
+			if( m_Area == AREA.TOWN || m_Area != AREA.FARM )
 			{
 				InsideMove(TriggerString);
 			}

@@ -65,8 +65,7 @@ public abstract class GartelixObject : MonoBehaviour
 		SCHOOL,
 		FARM,
 		CENTER,
-		TRAING,
-		NOAREA
+		TRAING
 	}
 	
 	public enum FARM

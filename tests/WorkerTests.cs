@@ -51,6 +51,9 @@ public class WorkerTests
 		Play.Do("send John receiveAction move-to -170 -88", "wait 2");
 		Near(-170, -88, john.transform);
 		Assert.Equal(sent + 2, Percepts("John").Count);
+		Play.Do("send John receiveAction move-to -120 -80", "wait 8", "send John receiveAction move-to -170 -88", "wait 6");
+		Near(-170, -88, john.transform);
+		Assert.Equal(sent + 4, Percepts("John").Count);
 		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
