@@ -240,6 +240,7 @@ public static class SceneBuilder
 
         // The player: placeholder model, move points, the indoor characters, the home's seats.
         GameObject playerGo = Obj("Player", null, MoveXZ[0, 0], MoveXZ[0, 1], V(1, 2, 1), "Tony");
+        Obj("Body", playerGo, V(0, 0.1f, 0), V(0.8f, 1.8f, 0.8f), "Player", true);
         playerGo.AddComponent<NavMeshAgent>();
         Player player = scene.player = playerGo.AddComponent<Player>();
         player.NpcType = GartelixObject.NPCTYPE.NONE;

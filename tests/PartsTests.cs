@@ -188,6 +188,15 @@ public class PartsTests
 			Engine.Run(0.5f);
 			Assert.True(Vector3.Distance(at, car.position) > 1);
 		}
+
+		Play.Do("tap btnMap", "tap SCHOOL", "tapat -20 -20", "wait 3");
+		car.position = new Vector3(-110, 0, -20);
+		Engine.Run(0.1f);
+		car.position = new Vector3(-30, 0, -20);
+		Engine.Run(3);
+		Assert.InRange(car.position.x, -22f, -21f);
+		Play.Do("tapat -20 -30", "wait 1");
+		Assert.True(car.position.x > -19);
 	}
 
 	[Fact]
