@@ -196,11 +196,9 @@ public static class SceneBuilder
         int n = 0;
         foreach (float z in cornZ)
             for (float x = -193; x <= -163; x += 6)
-            {
-                GameObject c = Obj("Corn" + (++n), farm, x, z, V(1, 2, 1), "Corn");
-                Obj("CornPosi", c, Vector3.zero, V(5.6f, 0.4f, 4.6f), "CornPosi", true);
-                c.AddComponent<GartelixCorn>().Type = 1;
-            }
+                Corn(farm, ++n, x, z);
+        // Wilfred's key-Q spot lies west of the rows: this corn's CornPosi reaches it, not Box1.
+        Corn(farm, ++n, -199, -99);
         GameObject truck = Obj("Truck", Obj("TruckStop", farm, -160, -80), Vector3.zero, V(3, 2, 5), "Truck");
         scene.truck = truck.AddComponent<GartelixCarriage>();
         scene.truck.dummybox = new GameObject[4];
@@ -258,6 +256,13 @@ public static class SceneBuilder
         // Activation: the scene first (its Awake boots the game and inits the interface), the cameras and clock, then the rest.
         foreach (GameObject r in Roots.ToArray()) if (r == sceneGo || r == rig || r == lightGo) r.SetActive(true);
         foreach (GameObject r in Roots.ToArray()) r.SetActive(true);
+    }
+
+    static void Corn(GameObject farm, int n, float x, float z)
+    {
+        GameObject c = Obj("Corn" + n, farm, x, z, V(1, 2, 1), "Corn");
+        Obj("CornPosi", c, Vector3.zero, V(5.6f, 0.4f, 4.6f), "CornPosi", true);
+        c.AddComponent<GartelixCorn>().Type = 1;
     }
 
     static Camera WorldCamera(string name, GameObject rig, Vector3 pos, bool active)

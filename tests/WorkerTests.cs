@@ -110,6 +110,7 @@ public class WorkerTests
 		Assert.True(W("Daniel").ACTION_ENDED);
 		Assert.Equal(1f, GameHost.Get<GartelixContainer>("Box5").corn);
 		Assert.Equal(1f, GameHost.Get<GartelixContainer>("Box2").corn);
+		Assert.Equal(1f, GameHost.Get<GartelixContainer>("Box1").corn);
 		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
