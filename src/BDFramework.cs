@@ -189,8 +189,9 @@ public class BDFramework : DefineClass
 		
 		if (loadPath != string.Empty)
 		{
-			// The clip is taken straight away without waiting for the WWW load to finish.
+			// The clip is taken once the WWW load has finished.
 			WWW www = new WWW("file://" + loadPath);
+			while (!www.isDone) { }
 			clip = www.GetAudioClip(false);
 		}
 		else

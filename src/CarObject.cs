@@ -18,6 +18,7 @@ public class CarObject : MonoBehaviour
     Animator Ani;
     Vector3 PrePosition;
     Vector3 NowPosition;
+    int Inside;
 
     void Awake()
     {
@@ -37,8 +38,9 @@ public class CarObject : MonoBehaviour
     {
         if (other.tag == "NPC" || other.tag == "Player")
         {
-            // Stops the agent while a person or the player is inside the trigger and resumes on
-            // exit.
+            // Stops the agent while a person or the player is inside the trigger and resumes once
+            // the last one has left.
+            Inside++;
             Nav.enabled = false;
         }
     }
@@ -46,7 +48,7 @@ public class CarObject : MonoBehaviour
     {
         if (other.tag == "NPC" || other.tag == "Player")
         {
-            Nav.enabled = true;
+            if (--Inside == 0) Nav.enabled = true;
         }
     }
     IEnumerator _Update()
@@ -55,7 +57,7 @@ public class CarObject : MonoBehaviour
         {
             // Horizontal distance only, so height differences between car and waypoint do not
             // block arrival.
-            Distance = Vector3.Distance(new Vector3(transform.localPosition.x, 0f, transform.localPosition.z), new Vector3(Position[Count].transform.localPosition.x, 0f, Position[Count].transform.localPosition.z));
+            Distance = Vector3.Distance(new Vector3(transform.position.x, 0f, transform.position.z), new Vector3(Position[Count].transform.position.x, 0f, Position[Count].transform.position.z));
             if (Distance <= 0.1f)
             {
                 Count++;
@@ -64,9 +66,7 @@ public class CarObject : MonoBehaviour
             }
             if (Nav.enabled)
             {
-                // Uses local positions as destinations, which match world positions only if car
-                // and route share an untransformed parent.
-                Nav.SetDestination(Position[Count].transform.localPosition);
+                Nav.SetDestination(Position[Count].transform.position);
                 
             }
             yield return new WaitForSeconds(0.01f);

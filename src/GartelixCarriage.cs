@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Cart that pays characters for delivered corn and shows its fill level through the dummybox
@@ -62,7 +63,7 @@ public class GartelixCarriage : GartelixObject {
 	{
 		
 		// Position is read from the parent transform, so the cart must always have a parent.
-		string pos = transform.parent.position.x + ","+transform.parent.position.y + "," + transform.parent.position.z;
+		string pos = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.parent.position.x, transform.parent.position.y, transform.parent.position.z);
 		SimpleJSON.JSONClass VP = new SimpleJSON.JSONClass();
 		
 		VP.Add("object-type",object_type);
@@ -77,10 +78,10 @@ public class GartelixCarriage : GartelixObject {
 	public override SimpleJSON.JSONNode GetSelf()
 	{
 		
-		string pos = transform.parent.position.x + ","+transform.parent.position.y + "," + transform.parent.position.z;
-		// Orientation holds only the x and y of the forward vector.
-		string ori = transform.forward.x + ",";
-		ori += transform.forward.y;
+		string pos = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.parent.position.x, transform.parent.position.y, transform.parent.position.z);
+		// Orientation holds only the x and z of the forward vector, its facing on the ground.
+		string ori = transform.forward.x.ToString(CultureInfo.InvariantCulture) + ",";
+		ori += transform.forward.z.ToString(CultureInfo.InvariantCulture);
 		SimpleJSON.JSONClass Self = new SimpleJSON.JSONClass();
 
 		Self.Add("object-type",object_type);

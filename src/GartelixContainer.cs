@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Carryable box whose open or closed model is swapped, and which reports a tool and a corn level
@@ -142,7 +143,7 @@ public class GartelixContainer : GartelixObject {
 	public override SimpleJSON.JSONNode GetVP()
 	{
 		
-		string pos = transform.position.x + ","+transform.position.y + "," + transform.position.z;
+		string pos = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.position.x, transform.position.y, transform.position.z);
 		SimpleJSON.JSONClass VP = new SimpleJSON.JSONClass();
 		
 		VP.Add("object-type",object_type);

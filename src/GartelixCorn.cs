@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// Corn plant seen by characters; it reports only type, name, position and carryable.
@@ -46,7 +47,7 @@ public class GartelixCorn : GartelixObject {
 	public override SimpleJSON.JSONNode GetVP()
 	{
 		
-		string pos = transform.position.x + ","+transform.position.y + "," + transform.position.z;
+		string pos = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.position.x, transform.position.y, transform.position.z);
 		SimpleJSON.JSONClass VP = new SimpleJSON.JSONClass();
 		
 		VP.Add("object-type",object_type);

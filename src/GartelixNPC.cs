@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class GartelixNPC : GartelixObject {
@@ -1004,6 +1005,10 @@ public class GartelixNPC : GartelixObject {
 					m_WorkState = CORN.WAIT;
 				}
 			}
+			else
+			{
+				m_WorkState = CORN.WAIT;
+			}
 			break;
 		case CORN.GOBOX:
 			m_TargetPosition = new Vector3(useBox.transform.localPosition.x, 0f, useBox.transform.localPosition.z);
@@ -1111,8 +1116,8 @@ public class GartelixNPC : GartelixObject {
 	/// </summary>
 	public override SimpleJSON.JSONNode GetVP(){
 
-		string position = transform.position.x + "," + transform.position.y + "," + transform.position.z;
-		string orientation = transform.forward.x + "," + transform.forward.y;
+		string position = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.position.x, transform.position.y, transform.position.z);
+		string orientation = string.Format(CultureInfo.InvariantCulture, "{0},{1}", transform.forward.x, transform.forward.z);
 			
 		vpNode ["object-type"].Value = object_type;
 		vpNode ["object-name"].Value = object_name;
@@ -1192,11 +1197,11 @@ public class GartelixNPC : GartelixObject {
 				m_Furniture = null;
 			}
 			// A move-to without exactly two coordinates still leaves ACTION_ENDED false, so no
-			// later command is accepted until something else sets it back. float.Parse uses the
-			// current culture and throws on text that is not a number.
+			// later command is accepted until something else sets it back. float.Parse reads the
+			// invariant culture and throws on text that is not a number.
 			if( actStrings.Length == 3 )
 			{
-				Vector3 target = new Vector3( float.Parse(actStrings[1]), 0f, float.Parse(actStrings[2])); 
+				Vector3 target = new Vector3( float.Parse(actStrings[1], CultureInfo.InvariantCulture), 0f, float.Parse(actStrings[2], CultureInfo.InvariantCulture)); 
 				OutDoorMove(target);
 			}
 			break;
@@ -1254,11 +1259,11 @@ public class GartelixNPC : GartelixObject {
 			StartCoroutine( _receiveAction() );
 			break;
 		case "pick-corn":
-			ACTION_ENDED = false;
 			GartelixContainer boxPickCorn = gameScene.FindBoxOfName(actStrings[1]);
 			useBox = boxPickCorn;
 			if( !isPick )
 			{
+				ACTION_ENDED = false;
 				// isCornAuto is the only path that lets WorkState's GOCORN branch start picking.
 				// Everywhere else it is reset to false at the top of this method.
 				isCornAuto = true;

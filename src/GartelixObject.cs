@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 using SimpleJSON;
 
@@ -285,10 +286,10 @@ public abstract class GartelixObject : MonoBehaviour
 	
 	public virtual JSONNode GetSelf()
 	{
-		// Components are joined with commas in the default float format, which depends on the
-		// current culture.
-		string position 	= transform.position.x + "," + transform.position.y + "," + transform.position.z;
-		string orientation 	= transform.forward.x + "," + transform.forward.y;
+		// Components are joined with commas in the invariant float format, so the comma never
+		// stands for a decimal point.
+		string position 	= string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.position.x, transform.position.y, transform.position.z);
+		string orientation 	= string.Format(CultureInfo.InvariantCulture, "{0},{1}", transform.forward.x, transform.forward.z);
 	
 		JSONNode self = new JSONClass();
 		self.Add("object-type", object_type);
@@ -358,8 +359,8 @@ public abstract class GartelixObject : MonoBehaviour
 
 	public virtual void ShowStatusLabel(string _text) {
         lblAiObjStatus.text= _text;
-        // Each call schedules its own clear, so an earlier call can blank a newer text before its
-        // 3 s are up.
+        // A newer text cancels the clear scheduled for the earlier one and gets its own 3 s.
+        CancelInvoke("CloseStatusLabel");
         Invoke("CloseStatusLabel", 3.0f);
     }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using SimpleJSON;
 
 /// <summary>
@@ -52,7 +53,7 @@ public class GartelixTool : GartelixObject {
 
 	public override JSONNode GetVP()
 	{
-		string position = transform.position.x + "," + transform.position.y + "," + transform.position.z;
+		string position = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", transform.position.x, transform.position.y, transform.position.z);
 		string pIn = string.Empty;
 		// containedBy is reported only while the box is closed; an open box leaves it empty.
 		if(inBoxObject != null && inBoxObject.currentState == GartelixContainer.ContainerState.CLOSE) {

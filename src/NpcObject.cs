@@ -56,7 +56,7 @@ public class NpcObject : MonoBehaviour
             // Must run before the destination update so that it measures the move made since the
             // last tick.
             AnimatorCheck(this.transform, ref Ani);
-            Distance = Vector3.Distance(new Vector3(transform.localPosition.x, 0f, transform.localPosition.z), new Vector3(Position[Count].transform.localPosition.x, 0f, Position[Count].transform.localPosition.z));
+            Distance = Vector3.Distance(new Vector3(transform.position.x, 0f, transform.position.z), new Vector3(Position[Count].transform.position.x, 0f, Position[Count].transform.position.z));
             if (Distance <= 0.1f)
             {
                 Count++;
@@ -64,7 +64,7 @@ public class NpcObject : MonoBehaviour
                 if (Count > Position.Length - 1) { Count = 1; }
             }
             // Unlike the car, this never checks Nav.enabled, so the agent must stay enabled.
-            Nav.SetDestination(Position[Count].transform.localPosition);
+            Nav.SetDestination(Position[Count].transform.position);
             yield return new WaitForSeconds(0.01f);
         }
     }

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using SimpleJSON;
 using System.Collections;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class Player : GartelixObject
@@ -1104,9 +1105,8 @@ public class Player : GartelixObject
 		    m_State == STATE.GOREST || m_State == STATE.GOSLEEP || 
 		    m_State == STATE.GOEAT || m_State == STATE.GOEXERCISE)
 		{
-			// Only an exact arrival (distance 0) runs the arrival actions. The navmesh agent must
-			// reach the target point exactly.
-			if (moveDistance <= 0)
+			// Arrival within 0.1 of the target runs the arrival actions, as the workers' moves do.
+			if (moveDistance <= 0.1f)
 			{
 				if (m_State == STATE.GOREST)
 				{
@@ -1679,8 +1679,6 @@ public class Player : GartelixObject
 		if(MONEY >= 50)
 		{
 			gameScene.NextMission(GameScene.MISSION.STEP6);
-			
-			AddMONEY(-50);
 
 			if (RobotSystem == null)
 			{
@@ -1702,9 +1700,11 @@ public class Player : GartelixObject
 
 			if (RobotSystem != null)
 			{
-				// A robot is capped at three, yet the 50 has already been taken before this check.
+				// A robot is capped at three, and the 50 is taken only when one is added.
 				if (RobotSystem.RobotCount < 3)
 				{
+					AddMONEY(-50);
+
 					RobotSystem.AddRobot();
 					
 					RobotSystem.MainRobot = MainController.ROBOTSTATE.FOLLOW;
@@ -2682,9 +2682,9 @@ public class Player : GartelixObject
 	#region STATUS_COMMUNICATION
 	public override JSONNode GetVP ()
 	{
-		string position = transform.localPosition.x.ToString() + "," + transform.localPosition.y.ToString() + "," + transform.localPosition.z.ToString();
-		// The orientation holds only the x and y parts of the forward vector.
-		string orientation = transform.forward.x.ToString()+ ","+ transform.forward.y.ToString();
+		string position = transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + transform.localPosition.z.ToString(CultureInfo.InvariantCulture);
+		// The orientation holds only the x and z parts of the forward vector, its facing on the ground.
+		string orientation = transform.forward.x.ToString(CultureInfo.InvariantCulture)+ ","+ transform.forward.z.ToString(CultureInfo.InvariantCulture);
 		
 		JSONNode viewpoint = new JSONClass();
 		viewpoint.Add("object-name", object_name);
@@ -2786,8 +2786,8 @@ public class Player : GartelixObject
 				gameSceneUI.actionPopup.Close();
 				
 				// The height keeps the current target's y, so only x and z come from the agent.
-				// float.Parse follows the current culture.
-				Vector3 target = new Vector3(float.Parse(aAction[1]), m_TargetPosition.y, float.Parse(aAction[2]));
+				// The numbers are read in the invariant culture, with a dot for the decimal point.
+				Vector3 target = new Vector3(float.Parse(aAction[1], CultureInfo.InvariantCulture), m_TargetPosition.y, float.Parse(aAction[2], CultureInfo.InvariantCulture));
 				
 				m_TargetPosition = target;
 				

@@ -73,6 +73,9 @@ public class SceneManager : Singleton<SceneManager> {
 	//백버튼 처리///////////////////////////////////////////////////////////////////////////////
 	////////////////////////////////////////////////////////////////////////////////////////////
 	public void GoBack() {
+		// A back press while a load runs is dropped, as LoadLevel drops it, and keeps the history.
+		if (isWorking) return;
+
 		// With no history, fall back to MainScene unless it is already showing.
 		if (prevSceneList.Count == 0)
 		{

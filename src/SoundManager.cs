@@ -115,8 +115,8 @@ public class SoundManager : MonoBehaviour {
 		if(index == -1) index = PreloadSFX(soundName);
 
 		// Scans forward from the last slot used for a source that is idle, wrapping to 0 after the
-		// last one.
-		while(sfxSource[sfxIndex].GetComponent<AudioSource>().isPlaying) {
+		// last one. When every source is busy, the slot the scan started from is taken.
+		for(int n = 0; n < SFX_BUFFER_COUNT && sfxSource[sfxIndex].GetComponent<AudioSource>().isPlaying; n++) {
 			sfxIndex++;
 			
 			if(sfxIndex >= SFX_BUFFER_COUNT) {
@@ -213,7 +213,7 @@ public class SoundManager : MonoBehaviour {
 		if(lastMode == "TRACK" && isBGMPlaying) return;
 		
 		if(newTrackNo == -1) PlayBGM(trackList[trackNo++], false);
-		else PlayBGM(trackList[newTrackNo++], false);
+		else { trackNo = newTrackNo; PlayBGM(trackList[trackNo++], false); }
 
 		// Wraps back to the first track after the last one.
 		if(trackNo >= trackList.Count) trackNo = 0;

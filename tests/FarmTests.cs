@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -125,11 +127,12 @@ public class FarmTests
 		Assert.Equal("Buy for $50", Status("Player"));
 		Play.Do("tap btnRobotBuy", "tap btnRobotBuy", "tap btnRobotBuy");
 		Assert.Equal(3, robots.RobotCount);
-		Assert.Equal(0f, p.MONEY);
+		Assert.Equal(50f, p.MONEY);
 		Assert.Equal("I have 3 robots already. It's more than enough", Status("Player"));
+		p.MONEY = 40;
 		Play.Do("tap btnRobotBuy");
 		Assert.Equal(3, robots.RobotCount);
-		Assert.Equal(0f, p.MONEY);
+		Assert.Equal(40f, p.MONEY);
 		Assert.Equal("The Robot is too expensive! I don't have enough money.", Status("Player"));
 
 		Play.Do("tap btnRobotBuyClose", "tapat -40 -30", "wait 5");
@@ -179,9 +182,15 @@ public class FarmTests
 		GameScene s = Play.Begin();
 		Player p = s.player;
 		Play.Do("tap btnSkip");
+		CultureInfo was = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 		Agent("move-to -180.25 -89.5");
 		Play.Do("wait 3");
+		string[] facing = p.GetVP()["orientation"].Value.Split(',');
+		Thread.CurrentThread.CurrentCulture = was;
 		Assert.Equal(new Vector3(-180.25f, 0, -89.5f), p.transform.position);
+		float x = float.Parse(facing[0], CultureInfo.InvariantCulture), z = float.Parse(facing[1], CultureInfo.InvariantCulture);
+		Assert.Equal(1f, x * x + z * z, 3);
 
 		GartelixContainer box = Box("Box6");
 		GameObject tool = GameHost.Obj("Tool6");

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using ObvaTro;
 using UnityEngine;
 using Xunit;
@@ -38,6 +39,9 @@ public class PartsTests
 		Assert.Equal(first, sm.PlaySFX("Sounds/coin"));
 		Assert.Equal(looped[5], sm.PlaySFX("Sounds/coin"));
 		Assert.Equal("coin", Sfx(looped[5]).clip.name);
+		Task<int> full = Task.Run(() => sm.PlaySFX("Sounds/coin"));
+		Assert.True(full.Wait(5000));
+		Assert.Equal((looped[5] + 1) % 50, full.Result);
 	}
 
 	[Fact]
@@ -188,6 +192,19 @@ public class PartsTests
 			Engine.Run(0.5f);
 			Assert.True(Vector3.Distance(at, car.position) > 1);
 		}
+		GameObject second = new GameObject("Passer2");
+		second.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+		second.tag = "NPC";
+		person.transform.position = second.transform.position = car.position;
+		Engine.Frame();
+		person.transform.position = new Vector3(500, 0, 500);
+		Engine.Frame();
+		Vector3 held = car.position;
+		Engine.Run(0.5f);
+		Assert.Equal(held, car.position);
+		second.transform.position = new Vector3(500, 0, 500);
+		Engine.Run(0.5f);
+		Assert.True(Vector3.Distance(held, car.position) > 1);
 
 		Play.Do("tap btnMap", "tap SCHOOL", "tapat -20 -20", "wait 3");
 		car.position = new Vector3(-110, 0, -20);
@@ -210,6 +227,10 @@ public class PartsTests
 		walker.transform.position = new Vector3(-0.3f, 0, -30);
 		Engine.Run(2);
 		Assert.True(walker.transform.position.x < -0.5f && walker.transform.position.z < -33.9f);
+		GameHost.Obj("WalkerRoute").transform.position = new Vector3(0, 0, 10);
+		walker.transform.position = new Vector3(-100, 0, -25);
+		Engine.Run(2);
+		Assert.InRange(walker.transform.position.z, -20.2f, -19.8f);
 		walker.GetComponent<NavMeshAgent>().speed = 0;
 		Engine.Run(0.1f);
 		Assert.Equal(0f, walker.GetComponent<Animator>().GetFloat("Speed_f"));

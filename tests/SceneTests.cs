@@ -162,6 +162,16 @@ public class SceneTests
 		Engine.Run(1);
 		Assert.Equal(new[] { "MainScene", "GameScene", "ShopScene", "GameScene", "MainScene" }, built);
 		Assert.Equal("MainScene", sm.currentSceneName);
+		sm.LoadLevel("GameScene");
+		Engine.Run(1);
+		sm.LoadLevel("ShopScene");
+		Engine.Run(1);
+		sm.LoadLevel("GameScene");
+		sm.GoBack();
+		Engine.Run(1);
+		sm.GoBack();
+		Engine.Run(1);
+		Assert.Equal("ShopScene", sm.currentSceneName);
 	}
 
 	[Fact]

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -54,6 +56,22 @@ public class WorkerTests
 		Play.Do("send John receiveAction move-to -120 -80", "wait 8", "send John receiveAction move-to -170 -88", "wait 6");
 		Near(-170, -88, john.transform);
 		Assert.Equal(sent + 4, Percepts("John").Count);
+
+		// Where a comma is the decimal separator, numbers still go both ways with a dot.
+		CultureInfo was = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		Play.Do("send John receiveAction move-to -185 -88.5", "wait 2", "send John receiveAction move-to -185 -87.5", "wait 1");
+		string tool = GameHost.Get<GartelixTool>("Tool2").GetVP()["position"].Value;
+		Thread.CurrentThread.CurrentCulture = was;
+		Assert.Equal(3, tool.Split(',').Length);
+		Near(-185, -87.5f, john.transform);
+		last = Percepts("John")[sent + 5];
+		JSONNode self = JSONNode.Parse(last["self"].Value);
+		Assert.Equal("-185,0,-87.5", self["position"].Value);
+		Assert.InRange(float.Parse(self["orientation"].Value.Split(',')[1], CultureInfo.InvariantCulture), 0.99f, 1f);
+		JSONNode seen = JSONNode.Parse(last["vp"].Value);
+		for (int i = 0; i < seen.Count; i++) Assert.Equal(3, seen[i]["position"].Value.Split(',').Length);
+		Assert.Equal("0,1", seen[0]["orientation"].Value);
 		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
@@ -79,6 +97,8 @@ public class WorkerTests
 		Play.Do("send John receiveAction pick-up-box Box2");
 		Assert.Equal("John", box.held_by);
 		Assert.Same(john.transform, box.transform.parent);
+		Play.Do("send John receiveAction pick-corn Box2");
+		Assert.True(john.ACTION_ENDED);
 		Play.Do("send John receiveAction drop-box");
 		Assert.Equal("", box.held_by);
 		Assert.Equal("Boxes", box.transform.parent.name);
@@ -95,6 +115,8 @@ public class WorkerTests
 	public void TestKeysMoveOpenTakeAndPickCornIntoTheBoxes()
 	{
 		GameScene s = Play.Begin();
+		Play.Do("send John receiveAction pick-corn Box2", "wait 0.2");
+		Assert.True(W("John").ACTION_ENDED);
 		Play.Do("key Q", "wait 3");
 		string[] names = { "John", "Gordon", "Irene", "Daniel", "Jasper", "Wilfred" };
 		float[,] to = { { -191.59f, -93.56f }, { -183.2f, -93.6f }, { -175.4f, -93.63f }, { -187.59f, -93.63f }, { -179.13f, -93.63f }, { -201.4f, -97.025f } };

@@ -166,6 +166,8 @@ namespace UnityEngine
 	{
 		public string url { get; private set; }
 		public WWW(string url) { this.url = url; }
+		// A local file is read whole by GetAudioClip, so the load is never pending.
+		public bool isDone { get { return true; } }
 
 		// Length from a WAV header (byte rate of "fmt ", size of "data"); 0 when the file is missing.
 		public AudioClip GetAudioClip(bool threeD)
