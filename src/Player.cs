@@ -1377,7 +1377,7 @@ public class Player : GartelixObject
 							{
 								if (useCorn != null)
 								{
-									useCorn.ShowStatusLabel(useCorn.arrStatusText[2]);
+									useCorn.ShowStatusLabel(useCorn.arrStatusText[(int)GartelixCorn.StatusText.MAX_BOX]);
 									m_WorkState = CORN.WAIT;
 								}
 								
@@ -1542,7 +1542,7 @@ public class Player : GartelixObject
 		case CORN.NOBOX:
 			if (useCorn != null)
 			{
-				useCorn.ShowStatusLabel(useCorn.arrStatusText[1]);
+				useCorn.ShowStatusLabel(useCorn.arrStatusText[(int)GartelixCorn.StatusText.NEED_BOX]);
 			}
 
 			m_WorkState = CORN.WAIT;
@@ -1551,7 +1551,7 @@ public class Player : GartelixObject
 		case CORN.NOTOOL:
 			if (useCorn != null)
 			{
-				useCorn.ShowStatusLabel(useCorn.arrStatusText[0]);
+				useCorn.ShowStatusLabel(useCorn.arrStatusText[(int)GartelixCorn.StatusText.NEED_TOOL]);
 			}
 
 			m_WorkState = CORN.WAIT;
