@@ -583,9 +583,8 @@ public class GartelixNPC : GartelixObject {
 	}
 	
 	/// <summary>
-	/// Reverses InsideMove by placing the NPC at the building's outdoor spot, using MovePosition
-	/// indices 1–4, which must match the buildings. After that the stored PreTaget becomes the
-	/// walking goal again.
+	/// Reverses InsideMove by placing the NPC at the building's outdoor spot, the MovePosition entry
+	/// of the building's MOVEPOINT. After that the stored PreTaget becomes the walking goal again.
 	/// </summary>
 	void OutSideMove(AREA name)
 	{
@@ -597,23 +596,23 @@ public class GartelixNPC : GartelixObject {
 			{
 			case AREA.TRAING:
 				m_Area = AREA.TOWN;
-				m_TargetPosition = MovePosition[2].transform.localPosition;
-				T.transform.localPosition = MovePosition[2].transform.localPosition;
+				m_TargetPosition = MovePosition[(int)MOVEPOINT.TRAING].transform.localPosition;
+				T.transform.localPosition = MovePosition[(int)MOVEPOINT.TRAING].transform.localPosition;
 				break;
 			case AREA.CENTER:
 				m_Area = AREA.TOWN;
-				m_TargetPosition = MovePosition[3].transform.localPosition;
-				T.transform.localPosition = MovePosition[3].transform.localPosition;
+				m_TargetPosition = MovePosition[(int)MOVEPOINT.CENTER].transform.localPosition;
+				T.transform.localPosition = MovePosition[(int)MOVEPOINT.CENTER].transform.localPosition;
 				break;
 			case AREA.SCHOOL:
 				m_Area = AREA.TOWN;
-				m_TargetPosition = MovePosition[4].transform.localPosition;
-				T.transform.localPosition = MovePosition[4].transform.localPosition;
+				m_TargetPosition = MovePosition[(int)MOVEPOINT.SCHOOL].transform.localPosition;
+				T.transform.localPosition = MovePosition[(int)MOVEPOINT.SCHOOL].transform.localPosition;
 				break;
 			case AREA.HOME:
 				m_Area = AREA.TOWN;
-				m_TargetPosition = MovePosition[1].transform.localPosition;
-				T.transform.localPosition = MovePosition[1].transform.localPosition;
+				m_TargetPosition = MovePosition[(int)MOVEPOINT.HOME].transform.localPosition;
+				T.transform.localPosition = MovePosition[(int)MOVEPOINT.HOME].transform.localPosition;
 				break;
 			}
 
