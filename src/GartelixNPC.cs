@@ -1228,8 +1228,7 @@ public class GartelixNPC : GartelixObject {
 			}
 			break;
 		case "open":
-			GartelixContainer boxOpen = gameScene.FindBoxOfName(actStrings[1]);
-			useBox = boxOpen;
+			useBox = gameScene.FindBoxOfName(actStrings[1]);
 			if( BoxCheck( T.transform, 2f ) )
 			{
 				BoxOpen();
@@ -1237,29 +1236,25 @@ public class GartelixNPC : GartelixObject {
 			}
 			break;
 		case "close":
-			GartelixContainer boxClose = gameScene.FindBoxOfName(actStrings[1]);
-			useBox = boxClose;
+			useBox = gameScene.FindBoxOfName(actStrings[1]);
 			BoxClose();
 			StartCoroutine( _receiveAction() );
 			break;
 		case "pick-up-box":
 			isPickNPutAction = true;
-			GartelixContainer boxPick = gameScene.FindBoxOfName(actStrings[1]);
-			useBox = boxPick;
+			useBox = gameScene.FindBoxOfName(actStrings[1]);
 			BoxPick();
 			StartCoroutine( _receiveAction() );
 			break;
 		case "pick-up-tool":
 			BoxCheck( T.transform, 2f );
 			isPickNPutAction = true;
-			GartelixTool toolPick = gameScene.FindToolOfName(actStrings[1]);
-			useTool = toolPick;
+			useTool = gameScene.FindToolOfName(actStrings[1]);
 			PickUpTool();
 			StartCoroutine( _receiveAction() );
 			break;
 		case "pick-corn":
-			GartelixContainer boxPickCorn = gameScene.FindBoxOfName(actStrings[1]);
-			useBox = boxPickCorn;
+			useBox = gameScene.FindBoxOfName(actStrings[1]);
 			if( !isPick )
 			{
 				ACTION_ENDED = false;
@@ -1282,8 +1277,7 @@ public class GartelixNPC : GartelixObject {
 			break;
 		case "put-tool":
 			isPickNPutAction = true;
-			GartelixContainer boxPut = gameScene.FindBoxOfName(actStrings[1]);
-			useBox = boxPut;
+			useBox = gameScene.FindBoxOfName(actStrings[1]);
 			PutTool();
 			StartCoroutine( _receiveAction() );
 			break;
