@@ -64,8 +64,7 @@ public class ContainerStatusPopup : Popup
     /// </summary>
     public void btnTool()
     {
-        GartelixTool tmpTool = null;
-        tmpTool = boxTool;
+        GartelixTool tmpTool = boxTool;
         boxTool = playerTool;
         playerTool = tmpTool;
 

@@ -5,8 +5,6 @@ using System.Security.Cryptography;
 
 public class MCrypt {
     public string EncryptAES256(string prm_key, string prm_iv, string prm_text_to_encrypt) {
-        string sEncrypted = prm_text_to_encrypt;
-
         RijndaelManaged objCrypt = new System.Security.Cryptography.RijndaelManaged();
         // Zero padding fills the last 32-byte block with zeros. A 40-byte text becomes 64 bytes,
         // which is 88 Base64 characters.
@@ -17,17 +15,14 @@ public class MCrypt {
         // length Rijndael accepts.
         objCrypt.BlockSize = 256;
 
-        byte[] key = new byte[0];
-        byte[] IV = new byte[0];
-
-        key = System.Text.Encoding.UTF8.GetBytes(prm_key);
-        IV = System.Text.Encoding.UTF8.GetBytes(prm_iv);
+        byte[] key = System.Text.Encoding.UTF8.GetBytes(prm_key);
+        byte[] IV = System.Text.Encoding.UTF8.GetBytes(prm_iv);
 
         System.Security.Cryptography.ICryptoTransform encryptor = objCrypt.CreateEncryptor(key, IV);
         System.IO.MemoryStream msEncrypt = new System.IO.MemoryStream();
         System.Security.Cryptography.CryptoStream csEncrypt = new System.Security.Cryptography.CryptoStream(msEncrypt, encryptor, System.Security.Cryptography.CryptoStreamMode.Write);
 
-        byte[] toEncrypt = System.Text.Encoding.UTF8.GetBytes(sEncrypted);
+        byte[] toEncrypt = System.Text.Encoding.UTF8.GetBytes(prm_text_to_encrypt);
         csEncrypt.Write(toEncrypt, 0, toEncrypt.Length);
         csEncrypt.FlushFinalBlock();
 
@@ -41,7 +36,6 @@ public class MCrypt {
         if (prm_text_to_decrypt == string.Empty || prm_text_to_decrypt == "null") {
             return string.Empty;
         }
-        string sEncrypted = prm_text_to_decrypt;
 
         RijndaelManaged objCrypt = new System.Security.Cryptography.RijndaelManaged();
         objCrypt.Padding = System.Security.Cryptography.PaddingMode.Zeros;
@@ -49,15 +43,12 @@ public class MCrypt {
         objCrypt.KeySize = 256;
         objCrypt.BlockSize = 256;
 
-        byte[] key = new byte[0];
-        byte[] IV = new byte[0];
-
-        key = System.Text.Encoding.UTF8.GetBytes(prm_key);
-        IV = System.Text.Encoding.UTF8.GetBytes(prm_iv);
+        byte[] key = System.Text.Encoding.UTF8.GetBytes(prm_key);
+        byte[] IV = System.Text.Encoding.UTF8.GetBytes(prm_iv);
 
         System.Security.Cryptography.ICryptoTransform decryptor = objCrypt.CreateDecryptor(key, IV);
 
-        byte[] fromEncrypt = System.Convert.FromBase64String(sEncrypted);
+        byte[] fromEncrypt = System.Convert.FromBase64String(prm_text_to_decrypt);
 
         // The plaintext is never longer than the ciphertext, so a buffer of that length is enough.
         byte[] decrypt = new byte[fromEncrypt.Length];
