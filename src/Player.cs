@@ -1682,10 +1682,6 @@ public class Player : GartelixObject
 
 			if (RobotSystem == null)
 			{
-				// This placeholder instance is replaced at once by the component from the spawned
-				// prefab.
-				RobotSystem = new MainController();
-				
 				if (robotPrefab == null)
 				{
 					robotPrefab = Resources.Load("Prefabs/MainSystem") as GameObject;
