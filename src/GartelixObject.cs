@@ -276,9 +276,6 @@ public abstract class GartelixObject : MonoBehaviour
         
         addPerceptNode["vp"].Value = array.ToString();
         addPerceptNode.Add("hp", "[]");
-
-		addPerceptNode["vp"].Value = array.ToString();
-        addPerceptNode.Add("hp", "[]");
 		
         plugin_Agent.AddPercept(object_name, addPerceptNode.ToString());
 		yield break;
